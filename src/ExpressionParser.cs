@@ -48,8 +48,6 @@ namespace Raltefen
         /// <param name="Expression">Der Ausdruck, der geparst werden soll.</param>
         public ExpressionParser(string Expression)
         {
-            // Spaces are stripped only here; a string assigned later through the Expression
-            // property keeps its spaces, and Scan rejects a space as an unexpected token.
             expression = Expression.Replace(" ", "");
             tokens = new List<object>();
         }
@@ -226,21 +224,10 @@ namespace Raltefen
                             //Wenn vor dem ans eine Zahl steht muss noch ein  Multiply dazugefügt werden
                             if (tokens.Count >= 1 && char.IsNumber(tokens[tokens.Count - 1].ToString()[0]))
                                 tokens.Add(Token.Mul);
-                            // A negative value is inserted as Sub plus its magnitude so the
-                            // operand list holds only non-negative literals, matching how a typed
-                            // minus sign would scan.
-                            if (ansval < 0)
-                            {
-                                tokens.Add(Token.Sub);
-                                tokens.Add(ansval * -1);
-                            }
-                            else
-                                tokens.Add(ansval);
+                            tokens.Add(ansval);
                             break;
                         case "pi":
-                        // After ToLower a typed capital Π becomes lowercase π, so this uppercase
-                        // label can only match if lowercasing leaves it unchanged.
-                        case "Π":
+                        case "π":
                             //Wenn vor dem PI eine Zahl steht muss noch ein  Multiply dazugefügt werden
                             if (tokens.Count >= 1 && char.IsNumber(tokens[tokens.Count - 1].ToString()[0]))
                                 tokens.Add(Token.Mul);
@@ -251,13 +238,7 @@ namespace Raltefen
                                 tokens.Add(Token.Mul);
                             // XValue is read at scan time, so changing it afterwards has no effect
                             // until the next GetResult call.
-                            if (XValue < 0)
-                            {
-                                tokens.Add(Token.Sub);
-                                tokens.Add(XValue * -1);
-                            }
-                            else
-                                tokens.Add(XValue);
+                            tokens.Add(XValue);
                             break;
                         default:
                             throw new ParseException("Unerwartetes Token: " + s);
@@ -400,12 +381,12 @@ namespace Raltefen
                 // A cast value of 0 means Token.Add.
                 if (expressionList[i - 1] is Token && (int)(Token)expressionList[i - 1] == 0)
                 {
-                    if (expressionList[1].ToString() == "Add" ||
-                        expressionList[0].ToString() == "Sub")
+                    if (expressionList[i - 1].ToString() == "Add" ||
+                        expressionList[i - 1].ToString() == "Sub")
                     {
-                        if (expressionList[1].ToString() == "Sub")
+                        if (expressionList[i - 1].ToString() == "Sub")
                             mul *= -1;
-                        expressionList.RemoveAt(1);
+                        expressionList.RemoveAt(i - 1);
                         continue;
                     }
                 }
@@ -741,7 +722,7 @@ namespace Raltefen
         public string Expression
         {
             get { return this.expression; }
-            set { this.expression = value; }
+            set { this.expression = value.Replace(" ", ""); }
         }
     }
 
