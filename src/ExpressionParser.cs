@@ -131,7 +131,7 @@ namespace Raltefen
                 {
                     StringBuilder builder = new StringBuilder();
                     // Consecutive digits and separators form one number; a string with two
-                    // separators fails TryParse and yields 0 without an error.
+                    // separators fails TryParse and is rejected.
                     while (char.IsDigit(c) || c == decimalseparator)
                     {
                         builder.Append(c);
@@ -141,7 +141,8 @@ namespace Raltefen
                         c = expression[i];
                     }
                     double dbl;
-                    double.TryParse(builder.ToString(), out dbl);
+                    if (!double.TryParse(builder.ToString(), out dbl))
+                        throw new ParseException("Unerwartetes Token: " + builder);
                     tokens.Add(dbl);
                     // A number directly followed by "(" gets an implicit multiplication, e.g.
                     // "2(3)" becomes 2 * 3.
@@ -308,14 +309,15 @@ namespace Raltefen
                     expressionList.RemoveAt(0);
                 }
 
+                // All functions are evaluated before any binary operator, so "sin 30 + 1" applies
+                // sin to 30 only.
+                expressionList = CalcFunctions(expressionList);
+
+                // The sign is applied after the functions, so "-sin30" negates sin(30).
                 if (expressionList[0] is double)
                 {
                     expressionList[0] = mul * (double)expressionList[0];
                 }
-
-                // All functions are evaluated before any binary operator, so "sin 30 + 1" applies
-                // sin to 30 only.
-                expressionList = CalcFunctions(expressionList);
 
                 if (expressionList.Count == 1)
                 {
@@ -496,7 +498,7 @@ namespace Raltefen
             if (value >= 1)
             {
                 double erg = 1;
-                while (value > 0)
+                while (value > 0 && !double.IsInfinity(erg))
                 {
                     erg *= value;
                     value--;

@@ -68,6 +68,7 @@ namespace Raltefen.Tests
         [InlineData(TrigonometricMode.Degrees, "cos(60)+tan(45)", 1.5)]
         [InlineData(TrigonometricMode.Degrees, "asin(1)+acos(0)+atan(1)", 225)]
         [InlineData(TrigonometricMode.Degrees, "sin-30", -0.5)]
+        [InlineData(TrigonometricMode.Degrees, "-sin(30)", -0.5)]
         [InlineData(TrigonometricMode.Radiants, "asin(1)+acos(0)+atan(1)", 1.25 * Math.PI)]
         [InlineData(TrigonometricMode.Radiants, "sqrt(16)+ln(e)+log(100)+exp(0)", 8)]
         public void Functions_FollowTheMode(TrigonometricMode mode, string expression, double expected)
