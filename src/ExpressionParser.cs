@@ -380,8 +380,7 @@ namespace Raltefen
 
                 double op1;
                 double op2;
-                // A cast value of 0 means Token.Add.
-                if (expressionList[i - 1] is Token && (int)(Token)expressionList[i - 1] == 0)
+                if (expressionList[i - 1] is Token && (Token)expressionList[i - 1] == Token.Add)
                 {
                     if (expressionList[i - 1].ToString() == "Add" ||
                         expressionList[i - 1].ToString() == "Sub")
@@ -408,7 +407,7 @@ namespace Raltefen
                     // e.g. "3*-2" becomes 3 * (-2); counter records how many were skipped.
                     while (expressionList[i + 1] is Token)
                     {
-                        if ((int)(Token)expressionList[i + 1] == 0 ||
+                        if ((Token)expressionList[i + 1] == Token.Add ||
                             (Token)expressionList[i + 1] == Token.Sub)
                         {
                             if ((Token)expressionList[i + 1] == Token.Sub)
