@@ -683,7 +683,7 @@ namespace Raltefen
                 int end = tokens.IndexOf(Token.RBr, start);
                 List<object> calcExpression = new List<object>();
 
-                for (int i = start; ++i < end;)
+                for (int i = start + 1; i < end; i++)
                 {
                     calcExpression.Add(tokens[i]);
                 }
